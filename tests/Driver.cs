@@ -32,6 +32,9 @@ namespace wmpiconfig.Tests
 			}
 			string stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/bin"));
 			Environment.SetEnvironmentVariable("PATH", stubs + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+			// Mono looks for a program started through the shell in the current folder, as the
+			// README's start command has it.
+			Environment.CurrentDirectory = stubs;
 		}
 
 		public readonly wmpiconfig Form = new wmpiconfig();
