@@ -1077,6 +1077,28 @@ public class wmpiconfig : System.Windows.Forms.Form
 				objHostProps.use_delegation = HostProps.DelegationOption.No;
 			}
 		 }
+		 else if (name.Equals("nocache", System.StringComparison.OrdinalIgnoreCase))
+		 {
+			if (value.Equals("yes", System.StringComparison.OrdinalIgnoreCase))
+			{
+				objHostProps.nocache = HostProps.NoCacheOption.Yes;
+			}
+			else
+			{
+				objHostProps.nocache = HostProps.NoCacheOption.No;
+			}
+		 }
+		 else if (name.Equals("sspi_protect", System.StringComparison.OrdinalIgnoreCase))
+		 {
+			if (value.Equals("yes", System.StringComparison.OrdinalIgnoreCase))
+			{
+				objHostProps.sspi_protect = HostProps.SSPIProtectOption.Yes;
+			}
+			else
+			{
+				objHostProps.sspi_protect = HostProps.SSPIProtectOption.No;
+			}
+		 }
 	  }
 	  // Values just loaded from the host must not count as pending edits. This runs after the
 	  // whole stream is read, so it clears whatever the assignments above set.

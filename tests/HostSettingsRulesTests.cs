@@ -33,7 +33,7 @@ namespace wmpiconfig.Tests
 		{
 			using (Driver driver = new Driver(Host))
 			{
-				Driver.Launcher(Host, "-set log YES -set exitcodes Yes -set noprompt yes -set plaintext yes -set localonly yes -set delegate yes");
+				Driver.Launcher(Host, "-set log YES -set exitcodes Yes -set noprompt yes -set plaintext yes -set localonly yes -set delegate yes -set nocache yes -set sspi_protect YES");
 				driver.Select(Host);
 				HostProps shown = driver.Shown;
 				Assert.Equal(HostProps.LogOption.Yes, shown.log);
@@ -42,6 +42,8 @@ namespace wmpiconfig.Tests
 				Assert.Equal(HostProps.PlainTextOption.Yes, shown.plain_text);
 				Assert.Equal(HostProps.LocalOnlyOption.Yes, shown.localonly);
 				Assert.Equal(HostProps.DelegationOption.Yes, shown.use_delegation);
+				Assert.Equal(HostProps.NoCacheOption.Yes, shown.nocache);
+				Assert.Equal(HostProps.SSPIProtectOption.Yes, shown.sspi_protect);
 			}
 		}
 	}
