@@ -20,11 +20,6 @@ class mpiexec
 				host = args[++i];
 			}
 		}
-		if (host == null)
-		{
-			Console.Error.WriteLine("mpiexec: no -host given");
-			return 1;
-		}
 		try
 		{
 			Dns.GetHostEntry(host);
