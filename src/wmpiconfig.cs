@@ -479,6 +479,10 @@ public class wmpiconfig : System.Windows.Forms.Form
 				if (process != null)
 				{
 					process.Kill();
+					// The killed launcher's Exited would set the exit event after this wait and
+					// end the next wait at once, so it is raised here and cleared.
+					process.WaitForExit();
+					objMpiexecExitedEvent.Reset();
 					process = null;
 					MessageBox.Show(sHostName + ": unable to detect Intel(R) MPI settings", "Error",
 							MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -491,6 +495,10 @@ public class wmpiconfig : System.Windows.Forms.Form
 		// EndInvoke blocks until ReadOutput has returned, so objHostProps is fully filled, and
 		// isDirty cleared, before the grid shows it.
 		call.EndInvoke(result);
+		if (process != null)
+		{
+			process.Close();
+		}
 	}
 
 	private void putHostProps(string sHostName, HostProps objHostProps)
@@ -780,6 +788,10 @@ public class wmpiconfig : System.Windows.Forms.Form
 				if (process != null)
 				{
 					process.Kill();
+					// The killed launcher's Exited would set the exit event after this wait and
+					// end the next wait at once, so it is raised here and cleared.
+					process.WaitForExit();
+					objMpiexecExitedEvent.Reset();
 					process = null;
 					MessageBox.Show(sHostName + ": unable to apply the changes", "Error",
 							MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -788,6 +800,10 @@ public class wmpiconfig : System.Windows.Forms.Form
 			default: // something unexpected
 				break;
 		} //switch
+		if (process != null)
+		{
+			process.Close();
+		}
 	}
 
 

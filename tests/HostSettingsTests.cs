@@ -1,3 +1,6 @@
+using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -114,6 +117,28 @@ namespace wmpiconfig.Tests
 				driver.Click("button_RemoveFromList_Click");
 				Assert.Equal(new object[] { "no-such-host.invalid" }, driver.Hosts.Items.Cast<object>());
 				Assert.False(remove.Enabled);
+			}
+		}
+
+		[Fact]
+		public void AfterALauncherIsKilledOnTimeoutTheNextHostIsRead()
+		{
+			// A launcher that never answers, found in the current folder before the stand-in on PATH.
+			string hanging = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "hanging");
+			Directory.CreateDirectory(hanging);
+			File.WriteAllText(Path.Combine(hanging, "mpiexec.smpd.exe"), "#!/bin/sh\nexec sleep 60\n");
+			Process.Start("chmod", "+x " + Path.Combine(hanging, "mpiexec.smpd.exe")).WaitForExit();
+			string stubs = Environment.CurrentDirectory;
+			using (Driver driver = new Driver(Host, OtherHost))
+			{
+				Driver.Launcher(OtherHost, "-set log yes");
+				Environment.CurrentDirectory = hanging;
+				driver.AnswerMessage("OK");
+				driver.Select(Host);
+				Environment.CurrentDirectory = stubs;
+				driver.Select(OtherHost);
+				Assert.Equal(new[] { Host + ": unable to detect Intel(R) MPI settings" }, driver.Messages);
+				Assert.Equal(HostProps.LogOption.Yes, driver.Shown.log);
 			}
 		}
 
