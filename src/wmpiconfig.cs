@@ -23,7 +23,7 @@ public class wmpiconfig : System.Windows.Forms.Form
 	private System.Windows.Forms.Label label_HostList;
 	private System.Windows.Forms.Label label_HostListTip;
 	private System.Windows.Forms.Label label_PropertyGrid;
-	private System.Windows.Forms.Label label_PropertyGripTip;
+	private System.Windows.Forms.Label label_PropertyGridTip;
 	private System.Windows.Forms.PropertyGrid propertyGrid_Settings;
 	Hashtable mapHostName2Props;
 	AutoResetEvent objMpiexecExitedEvent;
@@ -66,7 +66,7 @@ public class wmpiconfig : System.Windows.Forms.Form
 		this.label_HostList = new System.Windows.Forms.Label();
 		this.label_HostListTip = new System.Windows.Forms.Label();
 		this.label_PropertyGrid = new System.Windows.Forms.Label();
-		this.label_PropertyGripTip = new System.Windows.Forms.Label();
+		this.label_PropertyGridTip = new System.Windows.Forms.Label();
 		this.label_Copyright = new System.Windows.Forms.Label();
 		this.SuspendLayout();
 		// 
@@ -170,14 +170,14 @@ public class wmpiconfig : System.Windows.Forms.Form
 		this.label_PropertyGrid.TabIndex = 26;
 		this.label_PropertyGrid.Text = "Property List";
 		// 
-		// label_PropertyGripTip
+		// label_PropertyGridTip
 		// 
-		this.label_PropertyGripTip.AutoSize = true;
-		this.label_PropertyGripTip.Location = new System.Drawing.Point(179, 24);
-		this.label_PropertyGripTip.Name = "label_PropertyGripTip";
-		this.label_PropertyGripTip.Size = new System.Drawing.Size(205, 13);
-		this.label_PropertyGripTip.TabIndex = 27;
-		this.label_PropertyGripTip.Text = "Get/set properties for the selected host(s):";
+		this.label_PropertyGridTip.AutoSize = true;
+		this.label_PropertyGridTip.Location = new System.Drawing.Point(179, 24);
+		this.label_PropertyGridTip.Name = "label_PropertyGridTip";
+		this.label_PropertyGridTip.Size = new System.Drawing.Size(205, 13);
+		this.label_PropertyGridTip.TabIndex = 27;
+		this.label_PropertyGridTip.Text = "Get/set properties for the selected host(s):";
 		// 
 		// label_Copyright
 		// 
@@ -194,7 +194,7 @@ public class wmpiconfig : System.Windows.Forms.Form
 		this.CancelButton = this.button_Cancel;
 		this.ClientSize = new System.Drawing.Size(523, 513);
 		this.Controls.Add(this.label_Copyright);
-		this.Controls.Add(this.label_PropertyGripTip);
+		this.Controls.Add(this.label_PropertyGridTip);
 		this.Controls.Add(this.label_PropertyGrid);
 		this.Controls.Add(this.label_HostListTip);
 		this.Controls.Add(this.label_HostList);
@@ -332,7 +332,7 @@ public class wmpiconfig : System.Windows.Forms.Form
 	{
 		// With several hosts selected, the PropertyGrid edits all of them at once through
 		// SelectedObjects.
-		object [] invalidateObjects = new Object[listBox_Hosts.SelectedItems.Count];
+		object [] selectedObjects = new Object[listBox_Hosts.SelectedItems.Count];
 		int index = 0;
 		foreach (string hostname in listBox_Hosts.SelectedItems)
 		{
@@ -345,9 +345,9 @@ public class wmpiconfig : System.Windows.Forms.Form
 				getHostProps(hostname, propPageInstance);
 				mapHostName2Props[hostname] = propPageInstance;
 			}
-			invalidateObjects[index++] = propPageInstance;
+			selectedObjects[index++] = propPageInstance;
 		}
-		propertyGrid_Settings.SelectedObjects = invalidateObjects;
+		propertyGrid_Settings.SelectedObjects = selectedObjects;
 	}
 
 	private void applyChanges()
