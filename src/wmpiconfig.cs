@@ -256,10 +256,8 @@ public class wmpiconfig : System.Windows.Forms.Form
 			string text = dlg.textBox_Hosts.Text;
 			// Hosts may be separated by space, comma, semicolon or colon. Empty tokens from
 			// repeated separators are skipped.
-			string delimStr = " ,;:";
-			char [] delimiter = delimStr.ToCharArray();
-			string [] hosts = null;
-			hosts = text.Split(delimiter);
+			char [] delimiter = " ,;:".ToCharArray();
+			string [] hosts = text.Split(delimiter);
 			foreach (string host in hosts)
 			{
 				string hostname = host.Trim();
